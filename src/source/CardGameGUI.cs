@@ -161,6 +161,10 @@ namespace RememberIfYouCan
                 Text = "Rule",
                 Font = mFont,
             };
+            mTsmiNewGame.ShortcutKeys = Keys.N | Keys.Control;
+            mTsmiExitGame.ShortcutKeys = Keys.X | Keys.Control;
+            mTsmiGameRule.ShortcutKeys = Keys.F1;
+
             mTsmiFile.DropDownItems.Add(mTsmiNewGame);
             mTsmiFile.DropDownItems.Add(mTsmiExitGame);
             mTsmiHelp.DropDownItems.Add(mTsmiGameRule);
@@ -168,10 +172,6 @@ namespace RememberIfYouCan
             mMenu.Items.Add(mTsmiFile);
             mMenu.Items.Add(mTsmiHelp);
             this.Controls.Add(mMenu);
-
-            mTsmiNewGame.ShortcutKeys = Keys.N | Keys.Control;
-            mTsmiExitGame.ShortcutKeys = Keys.X | Keys.Control;
-            mTsmiGameRule.ShortcutKeys = Keys.F1;
 
             mTsmiNewGame.Click += new EventHandler(mTsmiNewGame_Click);
             mTsmiExitGame.Click += new EventHandler(mTsmiExitGame_Click);
