@@ -10,16 +10,16 @@ namespace Microsoft.VisualBasic
     {
         #region Public methods
 
-        public static string InputBox(string Prompt, string Title, string DefaultResponse, int XPos, int YPos)
+        public static string InputBox(string prompt, string title, string defaultResponse, int xPos, int yPos)
         {
             using (Form frmInput = new Form())
             {
-                Label lblPrompt = new Label { Text = Prompt, Location = new Point(10, 10), Size = new Size(260, 40) };
-                TextBox txtAnswer = new TextBox { Text = DefaultResponse, Location = new Point(10, 55), Width = 260 };
+                Label lblPrompt = new Label { Text = prompt, Location = new Point(10, 10), Size = new Size(260, 40) };
+                TextBox txtAnswer = new TextBox { Text = defaultResponse, Location = new Point(10, 55), Width = 260 };
                 Button btnOk = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(110, 85) };
                 Button btnCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(195, 85) };
 
-                frmInput.Text = Title;
+                frmInput.Text = title;
                 frmInput.ClientSize = new Size(280, 120);
                 frmInput.FormBorderStyle = FormBorderStyle.FixedDialog;
                 frmInput.MinimizeBox = false;
@@ -28,14 +28,14 @@ namespace Microsoft.VisualBasic
                 frmInput.AcceptButton = btnOk;
                 frmInput.CancelButton = btnCancel;
                 frmInput.Controls.AddRange(new Control[] { lblPrompt, txtAnswer, btnOk, btnCancel });
-                if (XPos == -1 && YPos == -1)
+                if (xPos == -1 && yPos == -1)
                 {
                     frmInput.StartPosition = FormStartPosition.CenterScreen;
                 }
                 else
                 {
                     frmInput.StartPosition = FormStartPosition.Manual;
-                    frmInput.Location = new Point(XPos, YPos);
+                    frmInput.Location = new Point(xPos, yPos);
                 }
 
                 return frmInput.ShowDialog() == DialogResult.OK ? txtAnswer.Text : "";
