@@ -149,9 +149,10 @@ namespace RememberIfYouCan.Tests
         {
             PressKeys(Keys.F1);
             Form rule = WaitFor("Rule");
+            string rules = Ui(() => rule.Controls[0].Text);
 
-            Assert.Equal(4, Ui(() => rule.Controls[0].Text).Split('\n').Length);
-            Assert.EndsWith("Player with highest score wins.", Ui(() => rule.Controls[0].Text));
+            Assert.Equal(4, rules.Split('\n').Length);
+            Assert.EndsWith("Player with highest score wins.", rules);
             mGame.Invoke((MethodInvoker)rule.Close);
         }
 
