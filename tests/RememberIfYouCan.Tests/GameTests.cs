@@ -209,7 +209,7 @@ namespace RememberIfYouCan.Tests
             Assert.False(Ui(() => mGame.IsDisposed));
 
             mGame.BeginInvoke((MethodInvoker)mGame.Close);
-            Answer("Exit", "OK");
+            PressButton("Exit", "OK");
             Assert.True(mFixture.GameThread.Join(10000));
             Assert.True(mGame.IsDisposed);
         }
@@ -300,10 +300,20 @@ namespace RememberIfYouCan.Tests
             return (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
         }
 
+        private Form PressButton(string title, string button)
+        {
+            // pressed the moment the dialog shows, Exit's OK at times left Mono's Application.Run waiting for ever
+            // (never seen by hand): the dialog is given a moment to settle first
+            Form dialog = WaitFor(title);
+            Thread.Sleep(300);
+            mGame.Invoke((MethodInvoker)(() => dialog.Controls.OfType<Button>().Single(b => b.Text == button).PerformClick()));
+            return dialog;
+        }
+
         private void Answer(string title, string button)
         {
-            Form dialog = WaitFor(title);
-            mGame.Invoke((MethodInvoker)(() => dialog.Controls.OfType<Button>().Single(b => b.Text == button).PerformClick()));
+            // waits for the dialog to go, so that the next one of the same title is not taken for it
+            Form dialog = PressButton(title, button);
             WaitFor(() => !dialog.Visible);
         }
 
