@@ -63,10 +63,10 @@ namespace RememberIfYouCan.Tests
             mGame = fixture.Game;
         }
 
-        #region Jobs
+        #region What the players do
 
         [Fact]
-        public void Job1_StartDealsWholeShuffledDeckFaceDown()
+        public void StartDealsWholeShuffledDeckFaceDown()
         {
             List<Card> cards = Cards();
 
@@ -80,7 +80,7 @@ namespace RememberIfYouCan.Tests
         }
 
         [Fact]
-        public void Job2_NamesAnswerReplacesEmptyAnswerKeeps()
+        public void NamesAnswerReplacesEmptyAnswerKeeps()
         {
             Form input = WaitFor("Player name");
             TextBox answer = Ui(() => input.Controls.OfType<TextBox>().Single());
@@ -93,7 +93,7 @@ namespace RememberIfYouCan.Tests
         }
 
         [Fact]
-        public void Job3_TurnMatchScoresAndStaysWrongPairPassesTurn()
+        public void TurnMatchScoresAndStaysWrongPairPassesTurn()
         {
             List<Card> cards = Cards();
             Card first = cards[0];
@@ -119,7 +119,7 @@ namespace RememberIfYouCan.Tests
         }
 
         [Fact]
-        public void Job4_LastPairShowsWinnerThenAsksNewGame()
+        public void LastPairShowsWinnerThenAsksNewGame()
         {
             TakePairs(25);
 
@@ -130,7 +130,7 @@ namespace RememberIfYouCan.Tests
         }
 
         [Fact]
-        public void Job5_NewGameNoKeepsGameYesDealsNewDeck()
+        public void NewGameNoKeepsGameYesDealsNewDeck()
         {
             ClickMenu("New");
             Answer("New Game", "No");
@@ -145,7 +145,7 @@ namespace RememberIfYouCan.Tests
         }
 
         [Fact]
-        public void Job7_RuleDialogShowsTheFourRules()
+        public void RuleDialogShowsTheFourRules()
         {
             PressKeys(Keys.F1);
             Form rule = WaitFor("Rule");
@@ -157,7 +157,7 @@ namespace RememberIfYouCan.Tests
         }
 
         [Fact]
-        public void Job8_AboutDialogShowsVersionAuthorAndMail()
+        public void AboutDialogShowsVersionAuthorAndMail()
         {
             ClickMenu("About");
             Form about = WaitFor("About");
@@ -171,7 +171,7 @@ namespace RememberIfYouCan.Tests
 
         #endregion
 
-        #region Rules the jobs rest on
+        #region Rules the game rests on
 
         [Fact]
         public void EqualScoresEndInATie()
@@ -199,10 +199,10 @@ namespace RememberIfYouCan.Tests
 
         #endregion
 
-        #region Job 6, last: it ends the program
+        #region Exit, last: it ends the program
 
         [Fact]
-        public void Job6_ExitCancelKeepsGameOkEndsProgram()
+        public void ExitCancelKeepsGameOkEndsProgram()
         {
             ClickMenu("Exit");
             Answer("Exit", "Cancel");
